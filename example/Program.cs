@@ -12,7 +12,6 @@ using REX.DRevit2Robot;
 
 namespace Revit2RobotConnector.Example
 {
-  [CallbackBehavior(UseSynchronizationContext = false)]
   class PrintingCallback : IRobotSnifferCallback
   {
     public string LastSMX;

@@ -15,16 +15,31 @@ namespace Revit2RobotConnector.Tests
   // The host's part (OnStartup, a document) and the analysis program's (a client on loopback net.tcp)
   public class ConnectorTests : IDisposable
   {
-    [CallbackBehavior(UseSynchronizationContext = false)]
     class RecordingCallback : IRobotSnifferCallback
     {
       public List<string> Calls = new List<string>();
       public bool Answer;
 
-      public void Message(string mess) { Calls.Add("Message " + mess); }
-      public void Started() { Calls.Add("Started"); }
-      public void Finished(string errorMessage, string strSMX) { Calls.Add("Finished [" + errorMessage + "] " + strSMX); }
-      public bool Confirm(int observerConfirmationDesc) { Calls.Add("Confirm"); return Answer; }
+      public void Message(string mess)
+      {
+        Calls.Add("Message " + mess);
+      }
+
+      public void Started()
+      {
+        Calls.Add("Started");
+      }
+
+      public void Finished(string errorMessage, string strSMX)
+      {
+        Calls.Add("Finished [" + errorMessage + "] " + strSMX);
+      }
+
+      public bool Confirm(int observerConfirmationDesc)
+      {
+        Calls.Add("Confirm");
+        return Answer;
+      }
     }
 
     const string Address = "net.tcp://localhost:50720/";
