@@ -126,14 +126,14 @@ namespace Revit2RobotConnector.Tests
     }
 
     [Fact]
-    public void CancelSkipsThePendingTransfer()
+    public async Task CancelSkipsThePendingTransfer()
     {
       client.RunTransfer("", "", transferAssembly);
       recorder.Calls.Clear();
       client.Cancel();
       // The host runs the pending event; a callback made now, outside the client's call, would never return
       Task pending = Task.Run(() => Revit2RobotConnectorApplication.externalEvent.Raise());
-      Assert.True(pending.Wait(5000));
+      Assert.Same(pending, await Task.WhenAny(pending, Task.Delay(5000)));
       Assert.Empty(recorder.Calls);
     }
 
