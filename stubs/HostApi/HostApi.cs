@@ -81,7 +81,7 @@ namespace REX.DRevit2Robot
 
     public static bool RunTransferRVT(Document doc, string smx, string settings, IObserver observer)
     {
-      IEnumerable<string> names = XElement.Parse(smx).Elements("Element").Select(element => element.Value).ToList();
+      List<string> names = XElement.Parse(smx).Elements("Element").Select(element => element.Value).ToList();
       if (!observer.Confirm(ObserverConfirmationDesc.ImportModel))
         return false;
       doc.Elements.AddRange(names);
