@@ -34,7 +34,7 @@ namespace Revit2RobotConnector.Example
 
     public bool Confirm(int observerConfirmationDesc)
     {
-      Console.WriteLine("Confirm " + observerConfirmationDesc + "? (y/n) ");
+      Console.WriteLine("Confirm " + observerConfirmationDesc + "? (y/n)");
       return Console.ReadLine() == "y";
     }
   }
@@ -53,13 +53,14 @@ namespace Revit2RobotConnector.Example
       Document document = new Document();
       document.Elements.AddRange(args);
       ExternalEvent.Application = new UIApplication { ActiveUIDocument = args.Length == 0 ? null : new UIDocument { Document = document } };
-      ServiceHost tcpHost = new ServiceHost(typeof(RobotSniffer), new Uri("net.tcp://localhost:50720/"));
+      string address = "net.tcp://localhost:50720/";
+      ServiceHost tcpHost = new ServiceHost(typeof(RobotSniffer), new Uri(address));
       tcpHost.AddServiceEndpoint(typeof(IRobotSniffer), new NetTcpBinding(SecurityMode.None), "");
       tcpHost.Open();
 
       // The analysis program
       PrintingCallback callback = new PrintingCallback();
-      DuplexChannelFactory<IRobotSniffer> factory = new DuplexChannelFactory<IRobotSniffer>(callback, new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:50720/");
+      DuplexChannelFactory<IRobotSniffer> factory = new DuplexChannelFactory<IRobotSniffer>(callback, new NetTcpBinding(SecurityMode.None), address);
       IRobotSniffer sniffer = factory.CreateChannel();
       string transferAssembly = typeof(RobotTransferRVT).Assembly.Location;
       Console.WriteLine("RevitIsSniffing: " + sniffer.RevitIsSniffing());
