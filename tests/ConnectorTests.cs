@@ -151,9 +151,10 @@ namespace Revit2RobotConnector.Tests
     }
 
     [Fact]
-    public void AnUnloadableTransferAssemblyFailsTheCall()
+    public void AnUnloadableOrOutsideTransferAssemblyFailsTheCall()
     {
-      Assert.Throws<FaultException>(() => client.RunTransfer("", "", "/no/such/transfer.dll"));
+      Assert.Throws<FaultException>(() => client.RunTransfer("", "", transferAssembly + ".missing"));
+      Assert.Throws<FaultException>(() => client.RunTransfer("", "", typeof(object).Assembly.Location));
     }
   }
 }

@@ -2,6 +2,8 @@ using System;
 using Autodesk.Revit.UI;
 using System.Reflection;
 using System.ServiceModel;
+using System.IO;
+using REX.DRevit2Robot;
 
 
 namespace Autodesk.Revit.UI.Revit2RobotConnector
@@ -57,6 +59,8 @@ namespace Autodesk.Revit.UI.Revit2RobotConnector
 
     public static void RunTransfer(string strSMX, string transferSettings, string assemblyPath)
     {
+      if (!string.Equals(Path.GetDirectoryName(Path.GetFullPath(assemblyPath)), Path.GetDirectoryName(typeof(RobotTransferRVT).Assembly.Location), StringComparison.OrdinalIgnoreCase))
+        throw new Exception("transfer.assembly.outside.folder");
       r2r = System.Reflection.Assembly.LoadFrom(assemblyPath);
       callback = OperationContext.Current.GetCallbackChannel<IRobotSnifferCallback>();
       Cancelled = false;
@@ -68,6 +72,8 @@ namespace Autodesk.Revit.UI.Revit2RobotConnector
 
     public static void RunEpilog(string strSMX, string transferSettings, string assemblyPath)
     {
+      if (!string.Equals(Path.GetDirectoryName(Path.GetFullPath(assemblyPath)), Path.GetDirectoryName(typeof(RobotTransferRVT).Assembly.Location), StringComparison.OrdinalIgnoreCase))
+        throw new Exception("transfer.assembly.outside.folder");
       r2r = System.Reflection.Assembly.LoadFrom(assemblyPath);
       callback = OperationContext.Current.GetCallbackChannel<IRobotSnifferCallback>();
       Cancelled = false;
