@@ -36,6 +36,7 @@ namespace Autodesk.Revit.UI.Revit2RobotConnector
     {
       if (Revit2RobotConnectorApplication.Cancelled)
         return;
+      strOutSMX = null;
       string strExceptionMessage = "";
       try
       {

@@ -8,10 +8,11 @@ namespace Autodesk.Revit.UI.Revit2RobotConnector
 
     public void Initialize()
     {
+      System.AppDomain.CurrentDomain.AssemblyResolve -= CurrentDomain_AssemblyResolve;
       System.AppDomain.CurrentDomain.AssemblyResolve += new System.ResolveEventHandler(CurrentDomain_AssemblyResolve);
     }
 
-    System.Reflection.Assembly CurrentDomain_AssemblyResolve(object sender, System.ResolveEventArgs args)
+    static System.Reflection.Assembly CurrentDomain_AssemblyResolve(object sender, System.ResolveEventArgs args)
     {
       try
       {

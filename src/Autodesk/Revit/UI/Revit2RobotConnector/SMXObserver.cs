@@ -13,7 +13,7 @@ namespace Autodesk.Revit.UI.Revit2RobotConnector
 
     public bool ShouldContinue()
     {
-      return true;
+      return !Revit2RobotConnectorApplication.Cancelled;
     }
 
     public bool Confirm(ObserverConfirmationDesc observerConfirmationDesc)
