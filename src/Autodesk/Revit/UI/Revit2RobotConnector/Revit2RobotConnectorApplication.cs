@@ -57,10 +57,16 @@ namespace Autodesk.Revit.UI.Revit2RobotConnector
 
     public static bool Cancelled = false;
 
-    public static void RunTransfer(string strSMX, string transferSettings, string assemblyPath)
+    // A transfer assembly is loaded only from the transfer toolkit's own folder
+    static void CheckTransferFolder(string assemblyPath)
     {
       if (!string.Equals(Path.GetDirectoryName(Path.GetFullPath(assemblyPath)), Path.GetDirectoryName(typeof(RobotTransferRVT).Assembly.Location), StringComparison.OrdinalIgnoreCase))
         throw new Exception("transfer.assembly.outside.folder");
+    }
+
+    public static void RunTransfer(string strSMX, string transferSettings, string assemblyPath)
+    {
+      CheckTransferFolder(assemblyPath);
       r2r = System.Reflection.Assembly.LoadFrom(assemblyPath);
       callback = OperationContext.Current.GetCallbackChannel<IRobotSnifferCallback>();
       Cancelled = false;
@@ -72,8 +78,7 @@ namespace Autodesk.Revit.UI.Revit2RobotConnector
 
     public static void RunEpilog(string strSMX, string transferSettings, string assemblyPath)
     {
-      if (!string.Equals(Path.GetDirectoryName(Path.GetFullPath(assemblyPath)), Path.GetDirectoryName(typeof(RobotTransferRVT).Assembly.Location), StringComparison.OrdinalIgnoreCase))
-        throw new Exception("transfer.assembly.outside.folder");
+      CheckTransferFolder(assemblyPath);
       r2r = System.Reflection.Assembly.LoadFrom(assemblyPath);
       callback = OperationContext.Current.GetCallbackChannel<IRobotSnifferCallback>();
       Cancelled = false;
